@@ -1,0 +1,19 @@
+using UnityEngine;
+using UnityEngine.UI;
+using TORVEVIK.UnityToolkit.Pooling;
+
+/// <summary>
+/// Ambiance skin slot; current and new states come from the app.
+/// </summary>
+public class UIAmbiancesSkinSlot : UISkinSlot<AmbianceSkinDef> {
+
+    protected override bool IsCurrent(AppController app)
+    {
+        return app.IsCurrentAmbianceSkin(skinDef);
+    }
+
+    protected override bool IsNew(AppController app)
+    {
+        return app.IsNew(skinDef);
+    }
+}
