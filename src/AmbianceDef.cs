@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using TORVEVIK.UnityToolkit;
+using OHM.UnityToolkit;
 using UnityEngine;
 
 [CreateAssetMenu(fileName = "AmbianceDef", menuName = "ChambouleTout/New Ambiance Def")]

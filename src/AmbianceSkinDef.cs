@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
-using TORVEVIK.UnityToolkit;
+using OHM.UnityToolkit;
 
 [CreateAssetMenu(fileName = "CanonSkinDef", menuName = "ChambouleTout/New Ambiances Skin Def")]
 public class AmbianceSkinDef : SkinBase

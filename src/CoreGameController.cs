@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using TORVEVIK.UnityToolkit;
+using OHM.UnityToolkit;
 using UnityEngine;
 
 [System.Serializable]

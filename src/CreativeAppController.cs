@@ -1,5 +1,5 @@
 using UnityEngine;
-using TORVEVIK.UnityToolkit;
+using OHM.UnityToolkit;
 using System.Collections.Generic;
 
 public class CreativeAppController : UniqueInstance<CreativeAppController> {

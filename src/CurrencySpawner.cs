@@ -1,7 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
-using TORVEVIK.UnityToolkit;
-using TORVEVIK.UnityToolkit.Pooling;
+using OHM.UnityToolkit;
+using OHM.UnityToolkit.Pooling;
 using UnityEngine;
 using UnityEngine.Serialization;
 

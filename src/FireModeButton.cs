@@ -1,7 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
-using TORVEVIK.UnityToolkit;
-using TORVEVIK.UnityToolkit.UI;
+using OHM.UnityToolkit;
+using OHM.UnityToolkit.UI;
 
 public class FireModeButton : MonoBehaviour {
 

@@ -1,6 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
-using TORVEVIK.UnityToolkit.Pooling;
+using OHM.UnityToolkit.Pooling;
 
 /// <summary>
 /// Ambiance skin slot; current and new states come from the app.

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
-using TORVEVIK.UnityToolkit.UI;
-using TORVEVIK.UnityToolkit.Pooling;
+using OHM.UnityToolkit.UI;
+using OHM.UnityToolkit.Pooling;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
 

@@ -1,10 +1,10 @@
 using UnityEngine;
 using UnityEngine.UI;
-using TORVEVIK.UnityToolkit;
-using TORVEVIK.UnityToolkit.UI;
-using TORVEVIK.UnityToolkit.Pooling;
+using OHM.UnityToolkit;
+using OHM.UnityToolkit.UI;
+using OHM.UnityToolkit.Pooling;
 using System.Collections.Generic;
-using TORVEVIK.UnityToolkit.Localization;
+using OHM.UnityToolkit.Localization;
 
 public class UICoreGame : UIMenu
 {

@@ -1,4 +1,4 @@
-using TORVEVIK.UnityToolkit.UI;
+using OHM.UnityToolkit.UI;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.EventSystems;

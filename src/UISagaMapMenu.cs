@@ -1,7 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
-using TORVEVIK.UnityToolkit.UI;
-using TORVEVIK.UnityToolkit.Tools;
+using OHM.UnityToolkit.UI;
+using OHM.UnityToolkit.Tools;
 
 public class UISagaMapMenu : UIMenu {
 

@@ -1,4 +1,4 @@
-using TORVEVIK.UnityToolkit.UI;
+using OHM.UnityToolkit.UI;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;

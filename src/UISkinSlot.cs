@@ -1,6 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
-using TORVEVIK.UnityToolkit.Pooling;
+using OHM.UnityToolkit.Pooling;
 
 /// <summary>
 /// Base skin slot; a null skinDef marks the random slot.

@@ -1,7 +1,7 @@
 using UnityEngine;
-using TORVEVIK.UnityToolkit.UI;
-using TORVEVIK.UnityToolkit;
-using TORVEVIK.UnityToolkit.Tools;
+using OHM.UnityToolkit.UI;
+using OHM.UnityToolkit;
+using OHM.UnityToolkit.Tools;
 
 /// <summary>
 /// Skins screen switching between sub-panels and reopening the last one used.

@@ -1,6 +1,6 @@
-using TORVEVIK.UnityToolkit;
-using TORVEVIK.UnityToolkit.Localization;
-using TORVEVIK.UnityToolkit.Pooling;
+using OHM.UnityToolkit;
+using OHM.UnityToolkit.Localization;
+using OHM.UnityToolkit.Pooling;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
