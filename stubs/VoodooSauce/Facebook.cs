@@ -1,0 +1,2 @@
+// Stand-in for the Facebook SDK (Facebook.Unity), brought by VoodooSauce: imported, nothing used.
+namespace Facebook.Unity { }

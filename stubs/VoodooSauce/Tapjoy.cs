@@ -1,0 +1,2 @@
+// Stand-in for the Tapjoy SDK (Tapjoy), brought by VoodooSauce: imported, nothing used.
+namespace Tapjoy { }
