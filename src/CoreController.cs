@@ -361,7 +361,7 @@ public class CoreController : MonoBehaviour
             CreateBasicSection();
         }
         // Record each placed section so later draws in the same level skip it.
-        levelPreviousSection.Add(CurrentSection);
+        levelPreviousSection.Add(currentSectionPrefab);
     }
     private Section DrawSection(List<SectionPoolElem> pool)
     {
@@ -829,7 +829,7 @@ public class CoreController : MonoBehaviour
                     FireMachineGun(currentAimDir);
                 }
             }
-            if (CurrentSection.autoFire && nextAutofireTime > 0)
+            if (CurrentSection.autoFire && nextAutofireTime > 0 && (RemainingBallCount > 0 || CurrentSection.ballCount < 0))
             {
                 if (nextAutofireTime <= Time.time)
                 {

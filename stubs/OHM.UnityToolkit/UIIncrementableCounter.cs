@@ -30,12 +30,16 @@ namespace OHM.UnityToolkit.UI
         }
 
         /// <summary>
-        /// The shown value moves to value over the duration, frame by frame.
+        /// The shown value moves to a new target over the duration, frame by frame (callers may repeat the
+        /// same target every frame).
         /// </summary>
         public void SetTargetValue(int value)
         {
-            target = value;
-            speed = Mathf.Abs(target - shown) / duration;
+            if (value != target)
+            {
+                target = value;
+                speed = Mathf.Abs(target - shown) / duration;
+            }
         }
 
         private void Update()

@@ -24,14 +24,15 @@ namespace OHM.UnityToolkit.UI
         /// </summary>
         public void SetTargetValue(float value, float duration)
         {
-            target = Mathf.Clamp01(value);
+            value = Mathf.Clamp01(value);
             if (duration <= 0f)
             {
-                Value = target;
+                target = Value = value;
                 Show();
             }
-            else
+            else if (value != target)
             {
+                target = value;
                 speed = Mathf.Abs(target - Value) / duration;
             }
         }
