@@ -44,9 +44,8 @@ namespace UnityEngine
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object =>
             (T)Cloner.Clone(original, parent, false, position, rotation);
 
-        /// <summary>Done at the end of the current frame (after a delay of t seconds if given).</summary>
-        public static void Destroy(Object obj) => Engine.Destroy(obj, 0);
-        public static void Destroy(Object obj, float t) => Engine.Destroy(obj, t);
+        /// <summary>Done at the end of the current frame.</summary>
+        public static void Destroy(Object obj) => Engine.Destroy(obj);
 
         /// <summary>The first live component of type T on an active object.</summary>
         public static T FindObjectOfType<T>() where T : Object

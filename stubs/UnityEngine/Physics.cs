@@ -13,15 +13,12 @@ namespace UnityEngine
         Acceleration = 5
     }
 
+    /// <summary>Of mass 1, under gravity.</summary>
     public class Rigidbody : Component
     {
         [SerializeField] bool m_IsKinematic;
-        [SerializeField] bool m_UseGravity = true;
-        [SerializeField] float m_Mass = 1;
 
         public Vector3 velocity { get; set; }
-        public bool useGravity { get => m_UseGravity; set => m_UseGravity = value; }
-        public float mass { get => m_Mass; set => m_Mass = value; }
 
         /// <summary>A kinematic body does not move by physics and loses its velocity.</summary>
         public bool isKinematic
@@ -45,10 +42,13 @@ namespace UnityEngine
             }
             switch (mode)
             {
-                case ForceMode.Force: velocity += force * (Time.fixedDeltaTime / m_Mass); break;
-                case ForceMode.Acceleration: velocity += force * Time.fixedDeltaTime; break;
-                case ForceMode.Impulse: velocity += force / m_Mass; break;
-                default: velocity += force; break;
+                case ForceMode.Force:
+                case ForceMode.Acceleration:
+                    velocity += force * Time.fixedDeltaTime;
+                    break;
+                default:
+                    velocity += force;
+                    break;
             }
         }
     }
@@ -56,13 +56,11 @@ namespace UnityEngine
     public class Collider : Component
     {
         [SerializeField] bool m_Enabled = true;
-        [SerializeField] Vector3 m_Center;
 
         public bool enabled { get => m_Enabled; set => m_Enabled = value; }
-        public Vector3 center { get => m_Center; set => m_Center = value; }
         public Rigidbody attachedRigidbody => GetComponentInParent<Rigidbody>(true);
 
-        internal Vector3 WorldCenter => transform.TransformPoint(m_Center);
+        internal Vector3 WorldCenter => transform.position;
         internal virtual float WorldRadius => 0;
 
         internal static float MaxScale(Vector3 v) => Mathf.Max(Mathf.Max(System.Math.Abs(v.x), System.Math.Abs(v.y)), System.Math.Abs(v.z));
@@ -87,13 +85,8 @@ namespace UnityEngine
 
     public class Collision
     {
-        internal Collider other;
-
-        public Collider collider => other;
-        public Rigidbody rigidbody => other.attachedRigidbody;
         /// <summary>The other body's object when it has one, else the other collider's, as in Unity.</summary>
-        public GameObject gameObject => rigidbody != null ? rigidbody.gameObject : other.gameObject;
-        public Transform transform => gameObject.transform;
+        public GameObject gameObject { get; internal set; }
     }
 
     public static class Physics
@@ -129,10 +122,7 @@ namespace UnityEngine
                 {
                     continue;
                 }
-                if (body.useGravity)
-                {
-                    body.velocity += gravity * dt;
-                }
+                body.velocity += gravity * dt;
                 var move = body.velocity * dt;
                 body.transform.position += move;
                 var colliders = Live();
@@ -161,7 +151,8 @@ namespace UnityEngine
         /// <summary>To the collider's object and to its body's object.</summary>
         static void Send(Collider to, Collider other)
         {
-            var collision = new Collision { other = other };
+            var otherBody = other.attachedRigidbody;
+            var collision = new Collision { gameObject = otherBody != null ? otherBody.gameObject : other.gameObject };
             var body = to.attachedRigidbody;
             SendTo(to.gameObject, collision);
             if (body != null && body.gameObject != to.gameObject)

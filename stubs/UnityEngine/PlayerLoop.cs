@@ -49,7 +49,6 @@ namespace UnityEngine
         internal static readonly List<Component> components = new List<Component>();
         static readonly List<Coroutine> coroutines = new List<Coroutine>();
         static readonly List<Object> toDestroy = new List<Object>();
-        static readonly List<(Object obj, double time)> delayed = new List<(Object, double)>();
         static readonly Dictionary<(Type, string), MethodInfo> messages = new Dictionary<(Type, string), MethodInfo>();
         static bool inFrame, atEndOfFrame;
 
@@ -90,7 +89,6 @@ namespace UnityEngine
             components.Clear();
             coroutines.Clear();
             toDestroy.Clear();
-            delayed.Clear();
             Physics.contacts.Clear();
             Time.frameTime = Time.fixedTime = 0;
             Time.frameDelta = 0;
@@ -262,17 +260,9 @@ namespace UnityEngine
             coroutines.RemoveAll(co => co.done);
         }
 
-        internal static void Destroy(Object obj, float t)
+        internal static void Destroy(Object obj)
         {
-            if (obj == null)
-            {
-                return;
-            }
-            if (t > 0)
-            {
-                delayed.Add((obj, Time.time + t));
-            }
-            else if (!toDestroy.Contains(obj))
+            if (obj != null && !toDestroy.Contains(obj))
             {
                 toDestroy.Add(obj);
             }
@@ -280,14 +270,6 @@ namespace UnityEngine
 
         static void DoDestroys()
         {
-            foreach (var d in delayed.ToArray())
-            {
-                if (d.time <= Time.frameTime + 1e-5)
-                {
-                    delayed.Remove(d);
-                    Destroy(d.obj, 0);
-                }
-            }
             while (toDestroy.Count > 0)
             {
                 var list = toDestroy.ToArray();

@@ -29,6 +29,19 @@ namespace UnityEngine
             set => m_LocalRotation = m_Parent is null ? Quaternion.Fix(value) : Quaternion.Inverse(m_Parent.rotation) * Quaternion.Fix(value);
         }
 
+        public int childCount => children.Count;
+
+        /// <summary>A child by name, or by a path of names separated by '/'; inactive ones too.</summary>
+        public Transform Find(string n)
+        {
+            var t = this;
+            foreach (var part in n.Split('/'))
+            {
+                t = t?.children.Find(c => c.name == part);
+            }
+            return t;
+        }
+
         public Vector3 lossyScale => m_Parent is null ? m_LocalScale : Vector3.Scale(m_Parent.lossyScale, m_LocalScale);
         public Vector3 forward => rotation * Vector3.forward;
 
