@@ -283,9 +283,11 @@ public partial class GameScene
             {
                 v = o;
             }
-            else if (Find(s) != null)
+            else
             {
-                v = Conv(Find(s), t);
+                // An argument names a prefab before a live copy of it, as a button wired to the prefab does.
+                var go = Walk(prefabs, false).Select(p => p.gameObject).FirstOrDefault(g => g.name == s) ?? Find(s);
+                v = go != null ? Conv(go, t) : null;
             }
         }
         return v != null;

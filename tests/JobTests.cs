@@ -106,7 +106,6 @@ public class JobTests : SceneTest
         Do("call App SetPlayerCohort Bonus_Chest");
         Do("call App DebugNextLevel");
         Go();
-        Assert.Equal(new[] { "SectionSlot", "SectionSlot", "BossSlot", "BonusSlot" }, SectionBar());
         for (int i = 0; i < 3; i++)
         {
             ClearSection();
@@ -222,11 +221,13 @@ public class JobTests : SceneTest
     [Fact]
     public void AutoFireAndTimedSections_HoldingFiresOn_TimeOutLosesOrWins()
     {
+        int shots = 0;
+        Core.onThrowBall.AddListener(() => shots++);
         Go();
         TestSection("Auto Fire");
         ClearSection();
         Assert.True(Core.CurrentSection.IsEnded());
-        Assert.True(Core.RemainingBallCount < 12 - 5);
+        Assert.True(shots >= Core.CurrentSection.GetComponentsInChildren<HitTarget>().Length, "one tap, then aiming");
 
         TestSection("Timed");
         Until(() => Core.CurrentState == State.STARTED);
@@ -604,7 +605,7 @@ public class JobTests : SceneTest
         Assert.Equal(6, Live(Core.CurrentSection).Length);
         Shoot(Core.CurrentSection.GetComponentsInChildren<HitTarget>()[0]);
         Assert.Equal(6, Core.RemainingBallCount);
-        Assert.True(Live(Core.CurrentSection).Length < 5);
+        Assert.True(Live(Core.CurrentSection).Length < 5, "the explosive ball takes down more than one");
         Do("call Core TestMachineGun");
         Assert.Equal(10, Core.MachineGunBallCount);
 

@@ -101,7 +101,7 @@ public abstract class SceneTest : IDisposable
     {
         Until(() => Core.CurrentState == State.STARTED);
         var section = Core.CurrentSection;
-        while (Core.CurrentState == State.STARTED && Core.CurrentSection == section && Live(section).Length > 0)
+        for (int i = 0; i < 100 && Core.CurrentState == State.STARTED && Core.CurrentSection == section && Live(section).Length > 0; i++)
         {
             if (section.autoFire)
             {
@@ -123,11 +123,12 @@ public abstract class SceneTest : IDisposable
     protected void PlayLevel()
     {
         Go();
-        while (Core.CurrentState != State.LEVEL_TRANSITION)
+        for (int i = 0; i < 20 && Core.CurrentState != State.LEVEL_TRANSITION; i++)
         {
             ClearSection();
             Until(() => Core.CurrentState == State.STARTED || Core.CurrentState == State.LEVEL_TRANSITION);
         }
+        Assert.Equal(State.LEVEL_TRANSITION, Core.CurrentState);
     }
 
     /// <summary>The HUD's section bar, one slot prefab name per section.</summary>
@@ -136,7 +137,7 @@ public abstract class SceneTest : IDisposable
     /// <summary>Throws the section's balls into the sky and waits for the game over.</summary>
     protected void Lose()
     {
-        while (Core.RemainingBallCount > 0)
+        for (int i = 0; i < 20 && Core.RemainingBallCount > 0; i++)
         {
             Core.Throw(Vector3.up);
             Wait(.1f);
