@@ -220,7 +220,8 @@ public partial class GameScene
         const BindingFlags pub = BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static;
         foreach (var c in go.GetComponents<Component>())
         {
-            foreach (var m in c.GetType().GetMethods(pub).Where(m => m.Name == member && m.GetParameters().Count(p => !p.IsOptional) <= args.Length && m.GetParameters().Length >= args.Length))
+            // The store's callbacks are the store's to call, not buttons.
+            foreach (var m in c.GetType().GetMethods(pub).Where(m => m.Name == member && !(c is Com.VoodooSauce.Sdk.IPurchaseDelegate && typeof(Com.VoodooSauce.Sdk.IPurchaseDelegate).GetMethod(member) != null) && m.GetParameters().Count(p => !p.IsOptional) <= args.Length && m.GetParameters().Length >= args.Length))
             {
                 var ps = m.GetParameters();
                 var values = ps.Select(p => p.HasDefaultValue ? p.DefaultValue : null).ToArray();
