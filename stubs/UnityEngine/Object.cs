@@ -1,10 +1,12 @@
 // Stand-in for Unity's engine (UnityEngine): Object (null semantics, Instantiate, Destroy, Find),
-// ScriptableObject, and the serializer's rules for new objects and copies.
+// ScriptableObject, the serializer's rules for new objects and copies, and JsonUtility (JSON by the same rules).
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
 using System.Runtime.CompilerServices;
+using System.Text.Json;
+using System.Text.Json.Serialization.Metadata;
 using UnityEngine.Events;
 
 namespace UnityEngine
@@ -124,7 +126,7 @@ namespace UnityEngine
             (t.Attributes & TypeAttributes.Serializable) != 0 && !t.IsAbstract && !t.IsInterface
             && !typeof(Delegate).IsAssignableFrom(t) && !(t.Namespace ?? "").StartsWith("System");
 
-        static object New(Type t) =>
+        internal static object New(Type t) =>
             t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
                 ? Activator.CreateInstance(t, true)
                 : RuntimeHelpers.GetUninitializedObject(t);
@@ -283,6 +285,45 @@ namespace UnityEngine
                 CloneTree(child.gameObject, map, pairs).transform.Attach(go.transform);
             }
             return go;
+        }
+    }
+
+    /// <summary>
+    /// JSON of an object's serialized fields, by the serializer's rules: null fields are left out, and a
+    /// loaded object starts with the serializer's empty values before the JSON is read in.
+    /// </summary>
+    public static class JsonUtility
+    {
+        static readonly JsonSerializerOptions options = new JsonSerializerOptions
+        {
+            TypeInfoResolver = new DefaultJsonTypeInfoResolver { Modifiers = { UseSerializedFields } }
+        };
+
+        public static string ToJson(object obj) => JsonSerializer.Serialize(obj, obj.GetType(), options);
+
+        public static T FromJson<T>(string json) => JsonSerializer.Deserialize<T>(json, options);
+
+        static void UseSerializedFields(JsonTypeInfo info)
+        {
+            if (info.Kind != JsonTypeInfoKind.Object)
+            {
+                return;
+            }
+            info.Properties.Clear();
+            info.CreateObject = () =>
+            {
+                var obj = Serializer.New(info.Type);
+                Serializer.Fill(obj, 0);
+                return obj;
+            };
+            foreach (var f in Serializer.Fields(info.Type))
+            {
+                var property = info.CreateJsonPropertyInfo(f.FieldType, f.Name);
+                property.Get = f.GetValue;
+                property.Set = f.SetValue;
+                property.ShouldSerialize = (obj, value) => value != null;
+                info.Properties.Add(property);
+            }
         }
     }
 }
