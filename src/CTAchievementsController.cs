@@ -28,11 +28,6 @@ public class CTAchievementsController : MonoBehaviour
 
     private void Start()
     {
-        if (Data.consecutiveDays == null)
-        {
-            Data.consecutiveDays = new ConsecutiveDaysOfPlayData();
-        }
-
         // The day is saved even when no achievement moves, so the next day continues the series.
         SetProgress(CTAchievementType.CONSECUTIVE_DAYS, Data.consecutiveDays.RegisterDay(DateTime.Now));
         app.savedDataController.SaveData();
@@ -48,16 +43,6 @@ public class CTAchievementsController : MonoBehaviour
     /// </summary>
     public AchievementState GetState(CTAchievementDef def, bool create)
     {
-        if (Data.achievements == null)
-        {
-            if (!create)
-            {
-                return null;
-            }
-
-            Data.achievements = new AchievementsData();
-        }
-
         return Data.achievements.GetState(def.id, create);
     }
 
