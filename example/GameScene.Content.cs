@@ -215,12 +215,14 @@ public partial class GameScene
             Data<CTAchievementDef>("id", "days_2", "conditionType", CTAchievementType.CONSECUTIVE_DAYS, "targetCount", 2),
             Data<CTAchievementDef>("id", "challenge_1", "conditionType", CTAchievementType.CHALLENGES, "targetCount", 1)
         });
-        // Every feature id, on or off for the plain game; the cohort named after a feature flips it, cohort "all" turns all on.
+        // Every feature id, on or off for the plain game; the cohort named after a feature flips it, cohort "all" turns all on,
+        // cohort "Bonus_Tinf_Binf" turns both infinite bonuses on and leaves the rest as they are.
         var on = new[] { FeaturesController.FEAT_FIRE_MODE_BUTTON, FeaturesController.START_MINI_TUTO, FeaturesController.FEAT_CHALLENGES, FeaturesController.FEAT_BONUS,
             FeaturesController.FEAT_CURRENCIES, FeaturesController.FEAT_CURRENCIES_DOUBLE, FeaturesController.FEAT_SKINS_PURCHASE, FeaturesController.FEAT_REPLAY_SAME_LEVELS };
         var ids = typeof(FeaturesController).GetFields(BindingFlags.Public | BindingFlags.Static).Select(f => (string)f.GetValue(null));
         Add<FeaturesController>(Obj("Features", root), "def", Asset<FeaturesDef>("FeaturesDef", "features", ids.Select(id => Data<Feature>("id", id, "defaultOn", on.Contains(id),
-            "modifierCohort", new[] { Data<CohortDef>("cohort", id, "onModifier", !on.Contains(id)), Data<CohortDef>("cohort", "all", "onModifier", true) })).ToArray()));
+            "modifierCohort", new[] { Data<CohortDef>("cohort", id, "onModifier", !on.Contains(id)), Data<CohortDef>("cohort", "all", "onModifier", true),
+            Data<CohortDef>("cohort", "Bonus_Tinf_Binf", "onModifier", on.Contains(id) || id == FeaturesController.FEAT_BONUS_TINF || id == FeaturesController.FEAT_BONUS_BINF) })).ToArray()));
         var ambiance = Add<AmbianceController>(Obj("Ambiance", root));
         var settings = Obj("Settings", root);
         Add<AppSettings>(settings, "savedDataController", saved, "audioManager", Add<AudioManager>(settings));

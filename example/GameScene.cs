@@ -136,7 +136,7 @@ public partial class GameScene
     // ----- The player's commands ----- //
 
     /// <summary>
-    /// Runs one command line (wait, call, click, back, screen) and returns what it prints.
+    /// Runs one command line (wait, call, click, back, touch, lift, screen) and returns what it prints.
     /// </summary>
     public string Do(string line)
     {
@@ -179,6 +179,19 @@ public partial class GameScene
                     return Run(() => EngineHost.PressKey(KeyCode.Escape));
                 }
                 break;
+            case "touch":
+                if (a.Length == 2 && TryArg(a[1], typeof(Vector3), out var at))
+                {
+                    Input.mousePosition = (Vector3)at;
+                    return Run(() => Input.SetMouseButton(0, true));
+                }
+                break;
+            case "lift":
+                if (a.Length == 1)
+                {
+                    return Run(() => Input.SetMouseButton(0, false));
+                }
+                break;
             case "screen":
                 if (a.Length == 1)
                 {
@@ -186,7 +199,7 @@ public partial class GameScene
                 }
                 break;
             default:
-                return "unknown command: " + a[0] + " (commands: wait, call, click, back, screen)\n";
+                return "unknown command: " + a[0] + " (commands: wait, call, click, back, touch, lift, screen)\n";
         }
         return "bad arguments: " + line.Trim() + "\n";
     }

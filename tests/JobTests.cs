@@ -116,6 +116,9 @@ public class JobTests : SceneTest
         Assert.False(chest.GetBool("Open"));
         ClearSection();
         Assert.True(chest.GetBool("Open"));
+        Do("call App SetPlayerCohort Bonus_Tinf_Binf");
+        Core.CreateBonusSection();
+        Assert.Equal("Bonus Party", Core.CurrentSection.name);
     }
 
     [Fact]
@@ -513,6 +516,8 @@ public class JobTests : SceneTest
         Wait(.1f);
         Assert.True(VoodooSauce.IsPremium());
         Assert.False(IsShown("BannerBG/Banner"));
+        Reload();
+        Assert.False(IsShown("BannerBG/Banner"));
         Do("call App DisablePremium");
         Assert.True(IsShown("BannerBG/Banner"));
     }
@@ -615,6 +620,16 @@ public class JobTests : SceneTest
         Assert.Equal(6, Live(Core.CurrentSection).Length);
         Assert.Equal(0, Core.MachineGunBallCount);
         Assert.Equal(6, Core.RemainingBallCount);
+    }
+
+    [Fact]
+    public void FingerMarker_ShowsWhereTheFingerIs_WhileItIsDown()
+    {
+        Do("touch 108,1920");
+        Assert.True(IsShown("Finger"));
+        Assert.Equal("(0.10, 1.00)", Do("call Finger anchorMin").Trim());
+        Do("lift");
+        Assert.False(IsShown("Finger"));
     }
 
     /// <summary>The section cheat, as a debug button wired to a section prefab does.</summary>

@@ -1,5 +1,6 @@
 // Stand-in for the publisher SDK (VoodooSauce: ads, in-app purchases, cohorts): no network, no store.
 using System;
+using System.Collections;
 using Com.VoodooSauce.Sdk;
 using UnityEngine;
 using UnityEngine.Purchasing;
@@ -12,11 +13,18 @@ public static class VoodooSauce
     private static IPurchaseDelegate purchaseDelegate;
 
     /// <summary>
-    /// The store reports itself initialised to the delegate at once.
+    /// The store connects asynchronously: it reports itself initialised to the delegate (the game's
+    /// MonoBehaviour) on the next frame, after the scene's Start calls.
     /// </summary>
     public static void RegisterPurchaseDelegate(IPurchaseDelegate purchaseDelegate)
     {
         VoodooSauce.purchaseDelegate = purchaseDelegate;
+        ((MonoBehaviour)purchaseDelegate).StartCoroutine(ReportInitialized(purchaseDelegate));
+    }
+
+    private static IEnumerator ReportInitialized(IPurchaseDelegate purchaseDelegate)
+    {
+        yield return null;
         purchaseDelegate.OnInitializeSuccess();
     }
 
