@@ -297,9 +297,10 @@ public class AmbianceController : UniqueInstance<AmbianceController>
     public void ForceBallSkin(ForcedBallSkin ballSkin)
     {
         this.ForcedBallSkin = ballSkin;
-        // Reapplies only the forced canon skin; ForcedCanonSkin must be set first or this has no
-        // skin to read.
-        ApplyCanonSkin(ForcedCanonSkin);
+        // Reapplies only the forced canon skin; with none forced yet, the next canon skin applied
+        // reads the ball skin.
+        if (ForcedCanonSkin != null)
+            ApplyCanonSkin(ForcedCanonSkin);
     }
 
     public void ForceTargetSkin(ForcedTargetSkin targetSkin)

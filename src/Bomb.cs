@@ -52,7 +52,10 @@ public class Bomb : HitTarget
     private IEnumerator DelayExplode(float delay)
     {
         yield return new WaitForSeconds(delay);
-        Explode(true);
+        if (!Dead)
+        {
+            Explode(true);
+        }
     }
 
     /// <summary>

@@ -434,7 +434,7 @@ public class CoreController : MonoBehaviour
         // Balls left from the previous section roll into the extra pool before the new count
         // overwrites RemainingBallCount. SectionEnded zeroes the leftover unless extra balls are
         // enabled, so this only carries over under that feature.
-        ExtraBallCount += RemainingBallCount;
+        ExtraBallCount += Mathf.Max(0, RemainingBallCount);
         CurrentSection = PoolsManager.InstantiatePrefab<Section>(prefab, instanceCont);
         CurrentSection.name = prefab.name;
         CurrentSection.gameObject.SetActive(true);
@@ -807,7 +807,7 @@ public class CoreController : MonoBehaviour
             }
             // The timeout counts from the first shot, not from activation, and only applies when
             // durationMax is positive.
-            if (CurrentSection.durationMax > 0 && firstBallTime > 0)
+            if (CurrentState == GameState.STARTED && CurrentSection.durationMax > 0 && firstBallTime > 0)
             {
                 var delay = Time.time - firstBallTime;
                 if (delay > CurrentSection.durationMax)
@@ -878,8 +878,10 @@ public class CoreController : MonoBehaviour
 
     public void Continue()
     {
-        // Resumes the same section in place; the timers and pickups already set are unchanged.
+        // Resumes the same section in place; the timeout restarts at the next shot, the pickups
+        // already set are unchanged.
         RemainingBallCount += coreDef.continueBallCount;
+        firstBallTime = -1;
         CurrentState = GameState.STARTED;
         onGameContinued.Invoke();
         ContinueUsed = true;

@@ -38,8 +38,9 @@ public class UIBannerBG : MonoBehaviour
 
 	bool IsPhoneX()
 	{
-		// Both sizes start at 0, so the ratio is NaN and compares false, giving the default
-		// target.
+		// The sizes are read from the screen at each refresh.
+		lastWidth = Screen.width;
+		lastHeight = Screen.height;
 		float currentScreenRatio = lastHeight / lastWidth;
 		return currentScreenRatio > maxIphoneXRatio;
 	}

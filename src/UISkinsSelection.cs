@@ -17,7 +17,7 @@ public class UISkinsSelection : UIMenu {
 	void Awake()
 	{
 		// Includes inactive children, so every panel is set up even while hidden.
-		allPanels = GetComponentsInChildren<UISkinsSubPanelBase>();
+		allPanels = GetComponentsInChildren<UISkinsSubPanelBase>(true);
 		foreach(UISkinsSubPanelBase panel in allPanels)
 		{
 			panel.Setup(appController);

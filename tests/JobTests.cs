@@ -145,6 +145,15 @@ public class JobTests : SceneTest
         // One ball cleared the section: at least three of its four balls were left.
         Assert.Empty(Live(Core.CurrentSection));
         Assert.True(Core.LastBonusScore >= 3 * 10);
+
+        // Two delayed chain triggers reaching one bomb: it explodes once.
+        TestSection("Bomb Stack");
+        Until(() => Core.CurrentState == State.STARTED);
+        var bomb = Core.CurrentSection.GetComponentInChildren<Bomb>();
+        bomb.ChainTrigger(.1f);
+        bomb.ChainTrigger(.2f);
+        Wait(.5f);
+        Assert.Single(Core.CurrentSection.GetComponentsInChildren<FX>(), fx => fx.name.StartsWith("ExplosionFx"));
     }
 
     [Fact]
@@ -239,6 +248,9 @@ public class JobTests : SceneTest
         Wait(4);
         Assert.Equal("4.0s", TextOf("Game/SectionTimer"));
         Until(() => Core.CurrentState == State.GAME_OVER, 5);
+        Do("call Core Continue");
+        Wait(.5f);
+        Assert.Equal(State.STARTED, Core.CurrentState);
 
         TestSection("Bonus Frenzy");
         Until(() => Core.CurrentState == State.STARTED);
@@ -271,6 +283,7 @@ public class JobTests : SceneTest
     [Fact]
     public void SkinsScreen_CountsSelectsShowsLockedSkinsAndSellsThem()
     {
+        At("Skins/Ambiances").SetActive(false);
         Do("call Skins Show");
         Assert.Equal("1/5", TextOf("Canons/Count"));
         Do("click CanonsSlot 4");
@@ -520,6 +533,11 @@ public class JobTests : SceneTest
         Assert.False(IsShown("BannerBG/Banner"));
         Do("call App DisablePremium");
         Assert.True(IsShown("BannerBG/Banner"));
+
+        Screen.height = 2340;
+        Do("call App DisablePremium");
+        Screen.height = 1920;
+        Assert.True(IsShown("BannerBG/BannerTall") && !IsShown("BannerBG/Banner"));
     }
 
     [Fact]
