@@ -10,6 +10,6 @@ public class AmbianceCanon : MonoBehaviour
     {
         var renderer = GetComponent<MeshRenderer>();
         if (renderer != null)
-            renderer.sharedMaterial = AmbianceController.Instance.CanonMatRef;
+            renderer.sharedMaterial = AmbianceController.Instance.CanonMat;
     }
 }

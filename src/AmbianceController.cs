@@ -36,7 +36,7 @@ public class AmbianceController : UniqueInstance<AmbianceController>
 
     public Material BallMat { get; private set; }
     public Material ExtraBallMat { get; private set; }
-    public Material CanonMatRef { get; private set; }
+    public Material CanonMat { get; private set; }
     public Material[] TargetsMat { get; private set; }
     public Material GlassTargetsMat { get; private set; }
     public Material GroundMat { get; private set; }
@@ -64,7 +64,7 @@ public class AmbianceController : UniqueInstance<AmbianceController>
         // properties in Start, after this Awake has run.
         BallMat = new Material(ballMatRef);
         ExtraBallMat = new Material(extraBallMatRef);
-        CanonMatRef = new Material(canonMatRef);
+        CanonMat = new Material(canonMatRef);
         GlassTargetsMat = new Material(glassTargetMatRef);
         WallMat = new Material(wallMatRef);
         GenerateTargetMat();
@@ -274,8 +274,8 @@ public class AmbianceController : UniqueInstance<AmbianceController>
 
     private void ApplyCanonSkin(CanonSkinDef skinDef)
     {
-        CanonMatRef.mainTexture = skinDef.canonTexture;
-        CanonMatRef.color = skinDef.canonColor;
+        CanonMat.mainTexture = skinDef.canonTexture;
+        CanonMat.color = skinDef.canonColor;
         BallMat.color = this.ForcedBallSkin != null ? this.ForcedBallSkin.ballsColor : skinDef.ballsColor;
         BallMat.mainTexture = this.ForcedBallSkin != null ? this.ForcedBallSkin.ballsTexture : skinDef.ballsTexture;
         // The ball texture also serves as the emission map, so glow follows the pattern.

@@ -68,7 +68,7 @@ public class AppController : MonoBehaviour, IPurchaseDelegate
     public UnityEvent onCohortChanged;
 
     [HideInInspector]
-    public UnityEvent onChallmengesSeenListChanged;
+    public UnityEvent onChallengesSeenListChanged;
 
     public void Awake()
     {
@@ -789,14 +789,14 @@ public class AppController : MonoBehaviour, IPurchaseDelegate
         return GetPlayerLevel() >= list.minLevel;
     }
 
-    public bool HasAnychallengeGroupUnlocked()
+    public bool HasAnyChallengeGroupUnlocked()
     {
         return GetPlayerLevel() >= GetFirstChallengeGroupLevel();
     }
 
     public int GetFirstChallengeGroupLevel()
     {
-        // With no challenge groups this returns int.MaxValue, so HasAnychallengeGroupUnlocked
+        // With no challenge groups this returns int.MaxValue, so HasAnyChallengeGroupUnlocked
         // stays false.
         int min = int.MaxValue;
         foreach (var group in metaDef.challengeGroups)
@@ -865,7 +865,7 @@ public class AppController : MonoBehaviour, IPurchaseDelegate
         if (!savedDataController.SavedData.seenChallengesGroup.Contains(group.name))
         {
             savedDataController.SavedData.seenChallengesGroup.Add(group.name);
-            onChallmengesSeenListChanged.Invoke();
+            onChallengesSeenListChanged.Invoke();
         }
     }
 
@@ -914,7 +914,7 @@ public class AppController : MonoBehaviour, IPurchaseDelegate
     public class PurchaseFailedEvent : UnityEvent<PurchaseFailureReason> { }
 }
 
-public class GameResultcorecon
+public class GameResult
 {
     public int score;
     public int currencyWon;

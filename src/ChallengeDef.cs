@@ -9,7 +9,7 @@ public class ChallengeDef : ScriptableObject
     
     //DEBUG
     [ContextMenu("Test Challenge")]
-    void Test2()
+    void TestChallenge()
     {
         // Menu test entry; does nothing unless an AppController is in the open scene.
         AppController app = FindObjectOfType<AppController>();

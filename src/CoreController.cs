@@ -448,8 +448,8 @@ public class CoreController : MonoBehaviour
         var targets = CurrentSection.GetComponentsInChildren<HitTarget>();
         for (int i = 0; i < targets.Length; i++)
         {
-            var targets2 = targets[i];
-            targets2.onDeath.AddListener(() => OnTargetDeath(targets2));
+            var target = targets[i];
+            target.onDeath.AddListener(() => OnTargetDeath(target));
         }
         // Both pickups draw from the shared System.Random, so their chances are independent per
         // section. Inside a challenge neither spawns.

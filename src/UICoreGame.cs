@@ -123,7 +123,7 @@ public class UICoreGame : UIMenu
 
         appController.onLevelCleared.AddListener(OnLevelCleared);
         appController.onNewSkinsListChanged.AddListener(UpdateBackNotif);
-        appController.onChallmengesSeenListChanged.AddListener(UpdateBackNotif);
+        appController.onChallengesSeenListChanged.AddListener(UpdateBackNotif);
         fireModeButtonA.Setup(appController);
         fireModeButtonNoExtra.Setup(appController);
         machineGunTuto.gameObject.SetActive(false);
@@ -311,7 +311,7 @@ public class UICoreGame : UIMenu
         if (hasTimer)
         {
             float dur = appController.coreGame.CurrentSection.durationMax;
-            // firstBallTime stays at 0 until the first ball of the section is thrown, so until
+            // firstBallTime stays at -1 until the first ball of the section is thrown, so until
             // then the timer shows the full durationMax and the mask stays full.
             if (appController.coreGame.firstBallTime > 0)
             {
@@ -387,14 +387,14 @@ public class UICoreGame : UIMenu
 
         // The popup is placed and filled before being activated, so its animation starts with the
         // right value and position.
-        var gameObject = PoolsManager.InstantiatePrefab(scorePrefab, spawnContainer);
-        UIIncrementableCounter counter = gameObject.GetComponentInChildren<UIIncrementableCounter>();
+        var popup = PoolsManager.InstantiatePrefab(scorePrefab, spawnContainer);
+        UIIncrementableCounter counter = popup.GetComponentInChildren<UIIncrementableCounter>();
         if (counter!= null)
         {
             counter.Init(score);
         }
 
-        RectTransform rect = gameObject.GetComponent<RectTransform>();
+        RectTransform rect = popup.GetComponent<RectTransform>();
         if (transform != null)
         {
             UIUtils.AlignToWorldObject(transform, rect);
@@ -402,8 +402,8 @@ public class UICoreGame : UIMenu
         // Only the horizontal position is kept, scaled by poppingScoreDelta, so popping scores
         // line up on one row whatever the height of the hit object.
         rect.localPosition = new Vector3(rect.localPosition.x * poppingScoreDelta, 0f, 0f);
-        gameObject.gameObject.SetActive(true);
-        Animator animator = gameObject.GetComponent<Animator>();
+        popup.gameObject.SetActive(true);
+        Animator animator = popup.GetComponent<Animator>();
         if(animator != null)
         {
             // The Bonus animator parameter picks the bonus style of popup.
@@ -447,21 +447,21 @@ public class UICoreGame : UIMenu
     void SpawnLevelCleared()
     {
         var prefab = UniqueInstance<FeaturesController>.Instance.IsFeatureActive(FeaturesController.FEAT_CURRENCIES, true) ? levelClearedCurrencyPrefab : levelClearedPrefab;
-        var lobj = PoolsManager.InstantiatePrefab(prefab, spawnContainer);
-        lobj.gameObject.SetActive(true);
-        lobj.Setup();
+        var levelCleared = PoolsManager.InstantiatePrefab(prefab, spawnContainer);
+        levelCleared.gameObject.SetActive(true);
+        levelCleared.Setup();
     }
 
     void SpawnBoss()
     {
-        Transform bob = PoolsManager.InstantiatePrefab(bossPrefab, spawnContainer);
-        bob.gameObject.SetActive(true);
+        Transform boss = PoolsManager.InstantiatePrefab(bossPrefab, spawnContainer);
+        boss.gameObject.SetActive(true);
     }
 
     void SpawnBonusStage()
     {
-        Transform bob = PoolsManager.InstantiatePrefab(bonusStagePrefab, spawnContainer);
-        bob.gameObject.SetActive(true);
+        Transform bonusStage = PoolsManager.InstantiatePrefab(bonusStagePrefab, spawnContainer);
+        bonusStage.gameObject.SetActive(true);
     }
 
     /// <summary>
@@ -474,20 +474,20 @@ public class UICoreGame : UIMenu
         {
             return;
         }
-        var gameObject = PoolsManager.InstantiatePrefab(nicePrefab, spawnContainer);
-        TextWrapper text = gameObject.GetComponentInChildren<TextWrapper>();
+        var popup = PoolsManager.InstantiatePrefab(nicePrefab, spawnContainer);
+        TextWrapper text = popup.GetComponentInChildren<TextWrapper>();
         if (text != null)
         {
-            int newLengthIndex = appController.coreGame.RemainingBallCount;
-            if(newLengthIndex >= niceMessages.Length)
+            int messageIndex = appController.coreGame.RemainingBallCount;
+            if(messageIndex >= niceMessages.Length)
             {
-                newLengthIndex = niceMessages.Length - 1;
+                messageIndex = niceMessages.Length - 1;
             }
 
-            text.text = LocalizationManager.Instance.Localize(niceMessages[newLengthIndex]);
+            text.text = LocalizationManager.Instance.Localize(niceMessages[messageIndex]);
         }
 
-        UIIncrementableCounter counter = gameObject.GetComponentInChildren<UIIncrementableCounter>();
+        UIIncrementableCounter counter = popup.GetComponentInChildren<UIIncrementableCounter>();
         if (counter)
         {
             if (appController.coreGame.LastBonusScore > 0)
@@ -502,7 +502,7 @@ public class UICoreGame : UIMenu
             }
         }
 
-        gameObject.gameObject.SetActive(true);
+        popup.gameObject.SetActive(true);
     }
 
     void SpawnNewLevel()

@@ -22,15 +22,15 @@ public class UISagaMapZone : MonoBehaviour {
 		// error is logged and null returned.
 		if(buttonsPositions.Length > indexInZone)
 		{
-			var prefabButton = Instantiate(prefab, transform);
-			prefabButton.transform.localPosition = buttonsPositions[indexInZone].localPosition;
+			var button = Instantiate(prefab, transform);
+			button.transform.localPosition = buttonsPositions[indexInZone].localPosition;
 			// Created under the zone to take the slot's local position, then moved to the shared
 			// parent keeping world position.
-			prefabButton.transform.SetParent(parent, true);
+			button.transform.SetParent(parent, true);
 
-			prefabButton.Setup(app, StartLevelIdx + indexInZone, transition);
+			button.Setup(app, StartLevelIdx + indexInZone, transition);
 
-			return prefabButton;
+			return button;
 			
 		}
 		Debug.LogErrorFormat("Missing button position for index {0} in map zone {1}", indexInZone, name);

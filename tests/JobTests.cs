@@ -33,7 +33,7 @@ public class JobTests : SceneTest
         Assert.Equal(State.WARMUP, Core.CurrentState);
         Assert.Equal(2, App.GetPlayerLevel());
         Assert.Equal("Royal", App.CurrentCanonSkin.name);
-        Assert.Equal(Asset<CanonSkinDef>("Royal").canonColor, Ambiance.CanonMatRef.color);
+        Assert.Equal(Asset<CanonSkinDef>("Royal").canonColor, Ambiance.CanonMat.color);
         Assert.Equal("Dunes", Ambiance.LastAmbiance.name);
         Assert.Equal(Ambiance.LastAmbiance.groundColor, Ambiance.GroundMat.color);
         Wait(1);
@@ -300,7 +300,7 @@ public class JobTests : SceneTest
         Assert.Equal("2/5", TextOf("Canons/Count"));
         Do("click CanonsSlot 4");
         Assert.Equal("Royal", App.CurrentCanonSkin.name);
-        Assert.Equal(Asset<CanonSkinDef>("Royal").canonColor, Ambiance.CanonMatRef.color);
+        Assert.Equal(Asset<CanonSkinDef>("Royal").canonColor, Ambiance.CanonMat.color);
         Assert.True(Slot("Canons", 4).GetComponent<Animator>().GetBool("Current"));
 
         Do("click AmbiancesTab");
