@@ -195,7 +195,7 @@ public class AmbianceController : UniqueInstance<AmbianceController>
         {
             // Dividing by the count, not count-1, means the gradient end is never sampled: with 5
             // materials l runs 0, 0.2 … 0.8.
-            float l = (float)i / (float)targetsMatCount;
+            float l = (float)i / targetsMatCount;
             var gradient = this.ForcedTargetSkin != null ? this.ForcedTargetSkin.colorGradient : def.targetsColorGradient;
             TargetsMat[i].color = gradient.Evaluate(l);
 

@@ -160,8 +160,7 @@ public class CoreController : MonoBehaviour
         {
             // The bonus section takes the last slot when present, pushing the boss one earlier.
             // With 8 sections the boss is index 6 with a bonus and 7 without.
-            int bossSectionIdx = LevelHasBonus ? GetLevelSectionCount() - 2 : GetLevelSectionCount() - 1;
-            return bossSectionIdx;
+            return LevelHasBonus ? GetLevelSectionCount() - 2 : GetLevelSectionCount() - 1;
         }
     }
 
@@ -368,18 +367,7 @@ public class CoreController : MonoBehaviour
         List<SectionPoolElem> filteredPool = new List<SectionPoolElem>(pool);
         // Drops sections already used this level. If every entry is used the filtered pool is
         // empty, and the draw gets an empty list.
-        filteredPool.RemoveAll(elem =>
-        {
-            Section section = elem.element;
-            if (levelPreviousSection.Contains(section))
-            {
-                return true;
-            }
-            else
-            {
-                return false;
-            }
-        });
+        filteredPool.RemoveAll(elem => levelPreviousSection.Contains(elem.element));
         // Seeding with levelSeed plus the index gives the same section for the same level and slot
         // on every replay or restart.
         var sRandom = new System.Random(levelSeed + CurrentSectionIdx);

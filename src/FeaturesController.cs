@@ -53,18 +53,16 @@ public class FeaturesController : UniqueInstance<FeaturesController>
     /// </summary>
     public bool IsFeatureActive(string id, bool useCache = true)
     {
-        bool value = true;
         if (useCache)
         {
             bool? cachedValue = GetCachedValue(id);
             if (cachedValue.HasValue)
             {
-                value = cachedValue.Value;
-                return value;
+                return cachedValue.Value;
             }
         }
 
-        value = CheckFeatureActiveInternal(id);
+        bool value = CheckFeatureActiveInternal(id);
         if (useCache)
             CacheValue(id, value);
 

@@ -34,15 +34,14 @@ public class FireModeButton : MonoBehaviour {
 
         
 
-        // Divides by fireModeUnlockScore, so a value of 0 gives infinity or NaN as progress.
-        var prog = (float)appController.coreGame.FireModeScore / (float)appController.coreGame.CurrentFireModeDef.fireModeUnlockScore;
-
+        float prog;
         if (isOnFire) {
             // While on fire the gauge shows the machine-gun count over its maximum instead of
             // score progress.
-            prog = (float)appController.coreGame.MachineGunBallCount / (float)appController.coreGame.coreDef.machineGunBallCount;
+            prog = (float)appController.coreGame.MachineGunBallCount / appController.coreGame.coreDef.machineGunBallCount;
         } else {
-            prog = (float)appController.coreGame.FireModeScore / (float)appController.coreGame.CurrentFireModeDef.fireModeUnlockScore;
+            // Divides by fireModeUnlockScore, so a value of 0 gives infinity or NaN as progress.
+            prog = (float)appController.coreGame.FireModeScore / appController.coreGame.CurrentFireModeDef.fireModeUnlockScore;
         }
 
         anim.SetBool("Fire", isOnFire);

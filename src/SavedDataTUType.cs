@@ -1,5 +1,3 @@
-using TUSaved = OHM.UnityToolkit.TUSavedData<SavedDataTUType, SavedDataTUCategory, SavedDataTU, SavedDataTUList>;
-
 [System.Serializable]
 public class SavedDataTUType : OHM.UnityToolkit.Inventory.TUTypeStrId<SavedDataTUCategory>
 {

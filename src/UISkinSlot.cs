@@ -66,7 +66,7 @@ public abstract class UISkinSlot<SkinDefType> : UISkinSlotBase where SkinDefType
 				app.GetSkinUnlockCompletionData(skinDef, out current, out target);
 				// Fill ratio, for example 3 of 10 gives 0.3; a target of 0 divides by zero as a
 				// float.
-				float ratio = ((float)current / (float)target);
+				float ratio = (float)current / target;
 				gauge.anchorMax = new Vector2(1, ratio);
 				notif.SetActive(false);
 

@@ -2,16 +2,6 @@
 using System;
 using System.Collections.Generic;
 
-namespace OHM.UnityToolkit
-{
-    /// <summary>
-    /// Only named by the alias in SavedDataTUType.cs.
-    /// </summary>
-    public class TUSavedData<TType, TCat, TUnit, TList>
-    {
-    }
-}
-
 namespace OHM.UnityToolkit.Inventory
 {
     /// <summary>
